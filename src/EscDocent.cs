@@ -46,6 +46,7 @@ public class EscDocent : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
+        Input.gyro.enabled = true;
     }
 
     // Update is called once per frame

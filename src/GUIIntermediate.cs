@@ -42,7 +42,7 @@ public class GUIIntermediate: MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-	
+		Input.gyro.enabled = true;
 	}
 	
 	// Update is called once per frame

@@ -1,6 +1,7 @@
 // A plain stand-in for the Unity engine, not the engine: only the members that the controllers in src/
 // use, and what example/ and tests/ need to play the engine's part (SendMessage, sensor readings that
-// they set, a click by a button's label, a record of what each GUI pass drew and the URL last opened).
+// they set, a gyroscope that reads zero until enabled, a click by a button's label, a record of what each
+// GUI pass drew and the URL last opened).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -93,9 +94,17 @@ namespace UnityEngine
         }
     }
 
+    // As on a device, the rotation rate reads zero until the gyroscope is enabled.
     public class Gyroscope
     {
-        public Vector3 rotationRate;
+        public bool enabled;
+        Vector3 reading;
+
+        public Vector3 rotationRate
+        {
+            get { return enabled ? reading : new Vector3 (); }
+            set { reading = value; }
+        }
     }
 
     public static class Input

@@ -15,6 +15,7 @@ public class ControllerTests
     public ControllerTests ()
     {
         GameServer.Reset ();
+        Input.gyro.enabled = false;
     }
 
     static T Start<T> () where T : MonoBehaviour, new ()
@@ -147,8 +148,10 @@ public class ControllerTests
         Assert.Equal (new[] { "*** ESC ***" }, GUI.boxes);
         GameServer.Up (kADDRESS);
         Input.acceleration = new Vector3 (0.5f, 0f, 0f);
+        Input.gyro.rotationRate = new Vector3 (0f, 2f, 0f);
         Assert.Equal (Color.yellow, Frame (player));
         Assert.Equal (0.5f, GameServer.state[Environment.MachineName]["x-accel"]);
+        Assert.Equal (2f, GameServer.state[Environment.MachineName]["y-gyro"]);
         GameServer.Send ("roundStart");
         Assert.Equal (Color.gray, Frame (player));
         GameServer.Presence (0);
