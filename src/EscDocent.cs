@@ -105,9 +105,9 @@ public class EscDocent : MonoBehaviour
         if (GUI.Button(new Rect(40,240,200,180), "Open Another Controller")) {
             // Opens the second controller app through its URL scheme; nothing here checks whether
             // the app is installed.
-            string controlleScheme = "controllertwo://";
-            Application.OpenURL(controlleScheme);
-            escEventString += "\n" + controlleScheme;
+            string controllerScheme = "controllertwo://";
+            Application.OpenURL(controllerScheme);
+            escEventString += "\n" + controllerScheme;
         }
 
         // Clearing keeps the server address and udid header so the console never starts empty.
